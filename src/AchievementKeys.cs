@@ -1,0 +1,5 @@
+public enum AchievementKeys
+{
+	ChainedPerfect,
+	Bounce
+}

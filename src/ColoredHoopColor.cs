@@ -1,0 +1,7 @@
+public enum ColoredHoopColor
+{
+	Red,
+	Blue,
+	Green,
+	Yellow
+}

@@ -1,0 +1,6 @@
+using UnityEngine.UI;
+
+// A Text drawn with a thick outline; the outline is the renderer's work.
+public class TextThick : Text
+{
+}
