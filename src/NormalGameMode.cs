@@ -257,11 +257,11 @@ public class NormalGameMode : GameMode
 
 	/// <summary>
 	/// Time out alone does not end the game; the ball must also touch the ground. The first time a
-	/// game offers a continue, the next time ends it.
+	/// game offers a continue, the next time ends it. While the offer waits, the ball bounces on.
 	/// </summary>
 	public override void OnTouchGround(Ball b)
 	{
-		if (timer > 0 || isGameOver)
+		if (timer > 0 || isGameOver || UIManager.instance.references.WaitingReward)
 			return;
 
 		if (hasContinued)

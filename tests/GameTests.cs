@@ -89,7 +89,9 @@ public class GameTests
 	public void UnansweredContinueEndsTheGame()
 	{
 		DebugManager.instance.TestModeEnabled = true;
-		Do("click CALLBACK_BUTTON_StartDefaultGame", "wait 1", "hoop", "wait 12", "ground", "wait 6");
+		Do("click CALLBACK_BUTTON_StartDefaultGame", "wait 1", "hoop", "wait 12", "ground", "ground");
+		Assert.False(UI.gameOverObject.activeSelf);
+		Do("wait 6");
 		Assert.False(UI.rewardedVideoObject.activeSelf);
 		Assert.True(UI.gameOverObject.activeSelf);
 	}
