@@ -59,6 +59,7 @@ public static class Scene
 		Fill(walls.references, walls.transform);
 		Transform ballStart = new GameObject("BallStartPosition").transform;
 
+		// Made before InventoryManager, whose Awake shows the saved ball on UIManager's home screen.
 		UIManager ui = Make<UIManager>("UIManager");
 		Fill(ui.references, canvas, ("mainCamera", camera));
 		ChallengeUI challengeUI = ui.references.challengeObject;
