@@ -135,9 +135,13 @@ public class ColoredHoopsMode : GameMode
 
 		HoopsManager.instance.ResetPool();
 		
-		// Stops the slide-in so it cannot fight the exit move.
-		currentHoop.transform.DOKill();
-		RemoveHoop(currentHoop);
+		// No hoop exists yet when the player quits within the first 0.2 s.
+		if (currentHoop != null)
+		{
+			// Stops the slide-in so it cannot fight the exit move.
+			currentHoop.transform.DOKill();
+			RemoveHoop(currentHoop);
+		}
 		
 		if (currentBall != null)
 		{

@@ -107,8 +107,12 @@ public class NormalGameMode : GameMode
 
 		HoopsManager.instance.ResetPool();
 
-		currentHoop.transform.DOKill();
-		RemoveHoop(currentHoop);
+		// No hoop exists yet when the player quits within the first 0.2 s.
+		if (currentHoop != null)
+		{
+			currentHoop.transform.DOKill();
+			RemoveHoop(currentHoop);
+		}
 
 		if (currentBall != null)
 		{

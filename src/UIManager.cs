@@ -762,14 +762,14 @@ public class UIManager : MonoBehaviour {
                 OnComplete(delegate () {
                     showingNotif = false;
                     references.skinNotification.gameObject.SetActive(false);
-                    // Waiting notifications chain on here only when out of game. In game they stay
-                    // in the list.
-                    if (!isInGame && waitingForNotif.Count > 0) {
+                    // Waiting notifications chain on here while the game goes on.
+                    if (isInGame && waitingForNotif.Count > 0) {
                         SkinNotification(waitingForNotif[0]);
                     }
                 });
         } else { // La popup suivante
             // A skin with no sprite is skipped and the next waiting one is tried.
+            showingNotif = false;
             if (waitingForNotif.Count > 0) {
                 SkinNotification(waitingForNotif[0]);
             }
