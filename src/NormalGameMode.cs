@@ -54,6 +54,8 @@ public class NormalGameMode : GameMode
 			Destroy(currentBall.gameObject);
 			currentBall = null;
 		}
+		// The instance is reused, and an exit before the first hoop must not remove the last game's.
+		currentHoop = null;
 
 		perfectChain = 0;
 		UIManager.instance.SetChainPerfect(perfectChain);

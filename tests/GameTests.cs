@@ -99,7 +99,9 @@ public class GameTests
 	[Fact]
 	public void PauseStopsTheGameAndQuitGoesHome()
 	{
-		Do("click CALLBACK_BUTTON_ShowChallenges", "click CALLBACK_BUTTON_StartChallenge 0", "click CALLBACK_BUTTON_PauseGame", "click CALLBACK_BUTTON_QuitGame", "wait 1");
+		Do("click CALLBACK_BUTTON_StartDefaultGame", "wait 1", "click CALLBACK_BUTTON_QuitGame", "wait 4", "click CALLBACK_BUTTON_StartDefaultGame", "click CALLBACK_BUTTON_QuitGame", "wait 1", "click CALLBACK_BUTTON_StartDefaultGame", "wait 3");
+		Assert.Single(Object.FindObjectsOfType<Hoop>());
+		Do("click CALLBACK_BUTTON_QuitGame", "wait 1", "click CALLBACK_BUTTON_ShowChallenges", "click CALLBACK_BUTTON_StartChallenge 0", "click CALLBACK_BUTTON_PauseGame", "click CALLBACK_BUTTON_QuitGame", "wait 1");
 		Assert.Null(GameManager.instance.CurrentGameMode);
 		Do("click CALLBACK_BUTTON_StartDefaultGame", "wait 1", "hoop", "wait 1", "click CALLBACK_BUTTON_PauseGame");
 		float timer = UI.timerBar.anchorMax.x;
