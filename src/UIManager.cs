@@ -237,7 +237,7 @@ public class UIManager : MonoBehaviour {
     }
 
     public void ShowScorePlus(Vector3 position, int value) {
-        Text newText = Instantiate(references.perfectPrefab, position, Quaternion.identity, references.perfectPrefab.transform.parent) as Text;
+        Text newText = Instantiate(references.perfectPrefab, position, Quaternion.identity, references.perfectPrefab.transform.parent);
         newText.text = string.Format("+{0}", value);
 
         // Every copy is set to size 30 here, whatever size the prefab has.
@@ -255,7 +255,7 @@ public class UIManager : MonoBehaviour {
     }
 
     public void ShowPerfect(Vector3 position, int multiplier, bool burning) {
-        Text newText = Instantiate(references.perfectPrefab, position, Quaternion.identity, references.perfectPrefab.transform.parent) as Text;
+        Text newText = Instantiate(references.perfectPrefab, position, Quaternion.identity, references.perfectPrefab.transform.parent);
 
 
         // The score doubles per level: multiplier 3 gives 2^3 = 8.
